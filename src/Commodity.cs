@@ -19,7 +19,7 @@ public class Commodity
 
     private int day;
 
-    public Commodity(string name, int basePrice, int floatPrice, float fameEffect, CommodityEvent[] events)
+    public Commodity(string name, int basePrice, int floatPrice, float fameEffect, params CommodityEvent[] events)
     {
         this.label = name;
         this.basePrice = basePrice;

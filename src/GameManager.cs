@@ -51,6 +51,9 @@ public class GameManager : MonoBehaviour
 
     public BannerAds bannerAds;
 
+    // The score server's base address; the scene points it at the server in use.
+    public string scoreServerUrl = "http://203.0.113.10:3000";
+
     public InterstitialAds interstitialAds;
 
 
@@ -365,7 +368,7 @@ public class GameManager : MonoBehaviour
         form.AddField("score", (player.cash-player.debt).ToString());
         form.AddField("name", GetPlayerNameSafely());
 
-        UnityWebRequest request = UnityWebRequest.Post("http://203.0.113.10:3000/submitScore", form);
+        UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/submitScore", form);
         yield return request.SendWebRequest();
 
         if (request.isNetworkError || request.isHttpError)
@@ -388,7 +391,7 @@ public class GameManager : MonoBehaviour
         form.AddField("score", (player.cash - player.debt).ToString());
         form.AddField("name", GetPlayerNameSafely());
 
-        UnityWebRequest request = UnityWebRequest.Post("http://203.0.113.10:3000/submitScore", form);
+        UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/submitScore", form);
         yield return request.SendWebRequest();
 
         if (request.isNetworkError || request.isHttpError)
@@ -418,7 +421,7 @@ public class GameManager : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("name", GetPlayerNameSafely());
-        UnityWebRequest request = UnityWebRequest.Post("http://203.0.113.10:3000/highScores", form);
+        UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/highScores", form);
         yield return request.SendWebRequest();
 
         if (request.isNetworkError || request.isHttpError)
