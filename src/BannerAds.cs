@@ -20,6 +20,8 @@ public class BannerAds : MonoBehaviour
 
     public void ShowBanner()
     {
+        InitBannerView();
+        bannerView.LoadAd(new AdRequest.Builder().Build());
     }
 
     public void HideBanner()

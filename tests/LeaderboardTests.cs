@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -115,18 +114,7 @@ public class LeaderboardTests : IDisposable
     {
         server.Stop();
         var game = NewGame("测试员", url);
-        var log = new StringWriter();
-        var console = Console.Out;
-        Console.SetOut(log);
-        try
-        {
-            OpenLeaderboard();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains("high scores error : ", log.ToString());
+        Assert.Contains("high scores error : ", Shown(OpenLeaderboard));
         Assert.Equal("...", Best(game, "Rank"));
         Assert.Equal("加载中...", Best(game, "Assets"));
         Click(game.leaderboard, "Close");

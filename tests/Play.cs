@@ -54,6 +54,23 @@ static class Play
         Assert.True(condition());
     }
 
+    /// <summary>What the console shows while the action runs.</summary>
+    public static string Shown(Action action)
+    {
+        var shown = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(shown);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return shown.ToString();
+    }
+
     /// <summary>Buys the most that the panel offers of a market row.</summary>
     public static void BuyAll(GameManager game, GameObject row)
     {
