@@ -236,13 +236,7 @@ public class JobTests
         Assert.Equal(1, player.currentDay);
         Assert.Equal("下一天", Text(GameObject.Find("Next Day Button"), "Text"));
 
-        player.currentDay = 4;
-        player.fame = -1000000;
-        NextDayUntil(() =>
-        {
-            if (player.health > 0) player.health = 1;
-            return player.health == 0;
-        });
+        PlayUntilDeath(player);
         Assert.StartsWith("快讯！小青年来北京漂泊" + player.currentDay + "天，惨死街头。", Text(game.summaryDialog, "Message"));
         NextDay();
         Assert.Equal(1, player.currentDay);

@@ -51,13 +51,7 @@ public class LeaderboardTests : IDisposable
         Assert.Equal(networth.ToString(), Best(game, "Assets"));
 
         game = NewGame("死人", url);
-        game.player.currentDay = 4;
-        game.player.fame = -1000000;
-        NextDayUntil(() =>
-        {
-            if (game.player.health > 0) game.player.health = 1;
-            return game.player.health == 0;
-        });
+        PlayUntilDeath(game.player);
         OpenLeaderboard();
         Assert.Equal("?", Best(game, "Rank"));
         Assert.Equal("没有成绩", Best(game, "Assets"));

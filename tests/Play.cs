@@ -71,6 +71,21 @@ static class Play
         return shown.ToString();
     }
 
+    /// <summary>
+    /// Plays from day 4 with fame so low that a fame event fires every day, keeping health at 1,
+    /// until an event kills the player.
+    /// </summary>
+    public static void PlayUntilDeath(PlayerState player)
+    {
+        player.currentDay = 4;
+        player.fame = -1000000;
+        NextDayUntil(() =>
+        {
+            if (player.health > 0) player.health = 1;
+            return player.health == 0;
+        });
+    }
+
     /// <summary>Buys the most that the panel offers of a market row.</summary>
     public static void BuyAll(GameManager game, GameObject row)
     {
