@@ -334,7 +334,7 @@ public class GameManager : MonoBehaviour
         if (player.health > 0)
         {
             // Only a player who survived sends a score on game over. The leaderboard button sends
-            // one again through SubmitAndGetHighScore.
+            // it through SubmitAndGetHighScore only if this one did not get through.
             StartCoroutine(SubmitScore());
         }
     }
@@ -368,7 +368,7 @@ public class GameManager : MonoBehaviour
         form.AddField("score", (player.cash-player.debt).ToString());
         form.AddField("name", GetPlayerNameSafely());
 
-        UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/submitScore", form);
+        using UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/submitScore", form);
         yield return request.SendWebRequest();
 
         if (request.isNetworkError || request.isHttpError)
@@ -391,7 +391,7 @@ public class GameManager : MonoBehaviour
         form.AddField("score", (player.cash - player.debt).ToString());
         form.AddField("name", GetPlayerNameSafely());
 
-        UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/submitScore", form);
+        using UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/submitScore", form);
         yield return request.SendWebRequest();
 
         if (request.isNetworkError || request.isHttpError)
@@ -421,7 +421,7 @@ public class GameManager : MonoBehaviour
     {
         WWWForm form = new WWWForm();
         form.AddField("name", GetPlayerNameSafely());
-        UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/highScores", form);
+        using UnityWebRequest request = UnityWebRequest.Post(scoreServerUrl + "/highScores", form);
         yield return request.SendWebRequest();
 
         if (request.isNetworkError || request.isHttpError)
@@ -549,7 +549,7 @@ public class GameManager : MonoBehaviour
         leaderboard.transform.Find("MyBestRecord/Content/Rank").GetComponent<Text>().text = "...";
         leaderboard.transform.Find("MyBestRecord/Content/Assets").GetComponent<Text>().text = "加载中...";
 
-        if (submitMyScore)
+        if (submitMyScore && !scoreSubmitted && player.health > 0)
         {
             StartCoroutine(SubmitAndGetHighScore());
         }

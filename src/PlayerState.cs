@@ -125,7 +125,7 @@ public class PlayerState : MonoBehaviour
     public void Reset()
     {
         currentDay = 0;
-        cash = 901290120;
+        cash = 2000;
         debt = 0;
         health = 50;
         fame = 10;

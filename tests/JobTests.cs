@@ -19,6 +19,7 @@ public class JobTests
         Assert.Matches(@"^\D+\d{1,3}$", saved);
         Assert.False(game.inputNameDialog.activeSelf);
         Assert.Equal("第1/35天", Text(game.currentDayText.transform.parent.gameObject, "Day"));
+        Assert.Equal("2000", Text(game.currentDayText.transform.parent.gameObject, "Cash"));
         Assert.Contains("'" + saved + "'", Text(game.dialog, "Message"));
         Assert.Equal("北京早报", Text(game.dialog, "Title"));
 
@@ -89,6 +90,7 @@ public class JobTests
         var game = NewGame();
         game.player.health = 100;
         NextDayUntil(() => MarketRow(game, "假发票") != null);
+        game.player.cash = 100000000;
         var item = MarketRow(game, "假发票").GetComponent<MarketCommodity>().item;
         BuyAll(game, MarketRow(game, "假发票"));
         while (game.dialog.activeSelf) Click(game.dialog, "OK");
@@ -119,6 +121,7 @@ public class JobTests
     {
         var game = NewGame();
         var row = game.marketContent.transform.GetChild(0).gameObject;
+        game.player.cash = 100000000;
         int cash = game.player.cash;
         Click(row);
         Assert.Equal("100", Text(game.tradePanel, "Value"));
@@ -146,6 +149,7 @@ public class JobTests
     {
         var game = NewGame();
         var player = game.player;
+        player.cash = 1000000;
         Click(game.healthButton);
         Assert.Equal("欢迎老板来光临本院做VIP医疗服务，您最多可以治疗50健康值，只需要300元就可以治疗一点", Text(game.tradePanel, "Message"));
         int cash = player.cash;
@@ -221,6 +225,7 @@ public class JobTests
         var game = NewGame();
         var player = game.player;
         var row = game.marketContent.transform.GetChild(0).gameObject;
+        player.cash = 100000000;
         BuyAll(game, row);
         player.currentDay = 34;
         NextDay();
@@ -312,6 +317,7 @@ public class JobTests
     {
         var game = NewGame();
         var hud = game.currentDayText.transform.parent.gameObject;
+        game.player.cash = 100000000;
         BuyAll(game, game.marketContent.transform.GetChild(0).gameObject);
         Assert.Equal(game.player.cash.ToString(), Text(hud, "Cash"));
         Assert.Equal("100/100", Text(hud, "Repo"));

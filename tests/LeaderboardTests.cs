@@ -97,8 +97,8 @@ public class LeaderboardTests : IDisposable
         Click(game.summaryDialog, "Yes");
         Assert.False(game.summaryDialog.activeSelf);
         Assert.True(game.leaderboard.activeSelf);
-        // Game over sent the score once and the answer sends it again.
-        Assert.Equal(2, game.leaderboardContent.transform.childCount);
+        // Game over sent the score, so the answer only shows the list.
+        Assert.Equal(1, game.leaderboardContent.transform.childCount);
         Assert.Equal("测试员", Text(game.leaderboardContent.transform.GetChild(0).gameObject, "Content/Name"));
         Assert.Equal(score, Best(game, "Assets"));
     }

@@ -26,7 +26,7 @@ namespace UnityEngine.Networking
         public string text => Encoding.UTF8.GetString(data);
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         string url;
@@ -38,6 +38,9 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
 
         public static UnityWebRequest Post(string uri, WWWForm formData) => new UnityWebRequest { url = uri, form = formData };
+
+        // Holds nothing native here: each response is disposed as soon as it is read.
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { task = Send() };
 
