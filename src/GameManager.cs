@@ -95,8 +95,7 @@ public class GameManager : MonoBehaviour
         
 
         if (PlayerPrefs.HasKey(KEY_PLAYER_NAME)) {
-            string playerName = PlayerPrefs.GetString(KEY_PLAYER_NAME);
-            player.playerName = playerName;
+            player.playerName = PlayerPrefs.GetString(KEY_PLAYER_NAME);
             inputNameDialog.SetActive(false);
             Reset();
         } else {
@@ -148,21 +147,21 @@ public class GameManager : MonoBehaviour
         if (player.currentDay == TOTAL_DAYS) {
             selectnum = total;
         }
-        // selectedSoFar counts picks still owed and totleft counts goods still unvisited. Both
+        // leftToSelect counts picks still owed and totleft counts goods still unvisited. Both
         // must drop together on a pick, and totleft alone on a skip.
         int index = 0;
-        int selectedSoFar = selectnum;
+        int leftToSelect = selectnum;
         int totleft = total;
         while (index < total)
         {
             // generate a random commodity
             float value = UnityEngine.Random.value;
-            // Selection sampling: each remaining good is picked with chance selectedSoFar/totleft,
+            // Selection sampling: each remaining good is picked with chance leftToSelect/totleft,
             // so exactly selectnum goods are listed, in list order. With total 8 and selectnum 5,
             // the first good has a 5/8 chance; if it is taken, the next has 4/7, otherwise 5/7.
-            if (value < ((1.0*selectedSoFar)/totleft))
+            if (value < ((1.0*leftToSelect)/totleft))
             {
-                selectedSoFar--;
+                leftToSelect--;
                 totleft--;
                 generateNewCommodity(goodsList[index]);
                 todayCommodity.Add(goodsList[index]);
@@ -431,10 +430,10 @@ public class GameManager : MonoBehaviour
         else
         {
             // The bytes are decoded as UTF-8 so Chinese names come through before JSON parsing.
-            string encodings = System.Text.Encoding.UTF8.GetString(request.downloadHandler.data);
-            Debug.Log("response : " + encodings);
+            string json = System.Text.Encoding.UTF8.GetString(request.downloadHandler.data);
+            Debug.Log("response : " + json);
 
-            HighScoreResponse response = JsonUtility.FromJson<HighScoreResponse>(encodings);
+            HighScoreResponse response = JsonUtility.FromJson<HighScoreResponse>(json);
             // A response without success leaves the "loading" placeholders in place.
             if (response.success) {
                 ShowHighScores(response.scores);
@@ -455,13 +454,13 @@ public class GameManager : MonoBehaviour
         {
             return;
         }
-        Transform prices = leaderboardContent.transform;
+        Transform rows = leaderboardContent.transform;
         // Old rows are destroyed in reverse so the child indices stay valid while deleting.
-        if (prices.childCount > 0)
+        if (rows.childCount > 0)
         {
-            for (int i = prices.childCount - 1; i >= 0; i--)
+            for (int i = rows.childCount - 1; i >= 0; i--)
             {
-                GameObject.Destroy(prices.GetChild(i).gameObject);
+                GameObject.Destroy(rows.GetChild(i).gameObject);
             }
         }
 
@@ -473,7 +472,7 @@ public class GameManager : MonoBehaviour
         
         int count = 0;
         foreach (RankInfo pair in list) {
-            GameObject newInfo = Instantiate(rankInfoPrefab, prices);
+            GameObject newInfo = Instantiate(rankInfoPrefab, rows);
             newInfo.SetActive(true);
             newInfo.transform.Find("Content/Rank").GetComponent<Text>().text = (++count)+"";
             newInfo.transform.Find("Content/Name").GetComponent<Text>().text = pair.name;
@@ -600,8 +599,8 @@ public class GameManager : MonoBehaviour
 
 
     public string getRandomName() {
-        List<string> ptr = new List<string> { "狗剩", "二蛋", "大壮", "富贵", "旺财", "铁柱", "麻子", "大宝", "虎娃", "建军", "龙大", "存金", "勺子", "墩子", "粪叉","傻子" };
-        string name = ptr[UnityEngine.Random.Range(0, ptr.Count)];
+        List<string> names = new List<string> { "狗剩", "二蛋", "大壮", "富贵", "旺财", "铁柱", "麻子", "大宝", "虎娃", "建军", "龙大", "存金", "勺子", "墩子", "粪叉","傻子" };
+        string name = names[UnityEngine.Random.Range(0, names.Count)];
         // add random num at the end
         name += UnityEngine.Random.Range(0, 1000);
         return name;
@@ -750,8 +749,7 @@ public class GameManager : MonoBehaviour
         // put the instantialization in the end to make sure the commodity is ready;
         GameObject commodity = Instantiate(marketCommodityPrefab, marketContent.transform);
         commodity.SetActive(true);
-        MarketCommodity pcom = commodity.GetComponent<MarketCommodity>();
-        pcom.bind(item);
+        commodity.GetComponent<MarketCommodity>().bind(item);
     }
 
     void Reset() {
@@ -883,12 +881,12 @@ public class GameManager : MonoBehaviour
     private void CleanRepo() {
         // clean original repo
         player.SellAll();
-        Transform prices = depotContent.transform;
-        if (prices.childCount > 0)
+        Transform depot = depotContent.transform;
+        if (depot.childCount > 0)
         {
-            for (int i = prices.childCount - 1; i >= 0; i--)
+            for (int i = depot.childCount - 1; i >= 0; i--)
             {
-                GameObject.Destroy(prices.GetChild(i).gameObject);
+                GameObject.Destroy(depot.GetChild(i).gameObject);
             }
         }
     }
@@ -994,11 +992,11 @@ public class GameManager : MonoBehaviour
         // sale announced in Sell.
         player.Sell(commodity,number, !todayCommodity.Contains(commodity));
         // compute the changes in losing fame.
-        int culprit = (int) Math.Ceiling(number * commodity.fameEffect);
-        if (culprit >= 1) {
-            player.fame -= culprit;
+        int fameLoss = (int) Math.Ceiling(number * commodity.fameEffect);
+        if (fameLoss >= 1) {
+            player.fame -= fameLoss;
             dialog.SetActive(true);
-            dialog.GetComponent<Dialog>().AddMessage(string.Format("倒卖{0}危害社会，俺的名声降低了{1}点", commodity.label, culprit));
+            dialog.GetComponent<Dialog>().AddMessage(string.Format("倒卖{0}危害社会，俺的名声降低了{1}点", commodity.label, fameLoss));
         }
     }
 
