@@ -19,7 +19,7 @@ public class RepoCommodity : MonoBehaviour
     public void Add(int price, int n)
     {
         // Weighted cost: 2 held at 10 plus 3 at 20 gives (20 + 60) / 5 = 16.
-        averagePrice = ((float)count * averagePrice + n * price) / (float)(count + n);
+        averagePrice = (count * averagePrice + n * price) / (count + n);
         count += n;
     }
 
